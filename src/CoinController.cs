@@ -1,0 +1,94 @@
+using UnityEngine;
+using GameLogic;
+
+/// <summary>
+/// Pooled coin that is returned to the pool whenever a level starts or ends while it is active.
+/// </summary>
+public class CoinController : ObjectPoolType {
+    Animator animator;
+    bool isActive = false;
+    bool isLocked = false;
+    enum States { NoneAction, Picked, Lost }
+    States isAction = States.NoneAction;
+    public int id;
+    static int idCount = 0;
+
+    /// <summary>
+    /// Ids count up across all coin instances for the process lifetime.
+    /// </summary>
+    private void Awake() {
+        id = idCount;
+        idCount++;
+    }
+
+    private void Start() {
+        Singleton<GameLogicController>.Instance.onLevelCompleted += OnLevelCompled;
+        Singleton<GameLogicController>.Instance.onLevelStarted += OnLevelStarted;
+        InitComponents();
+    }
+
+    private void OnLevelStarted() {
+        if (isActive) {
+            isActive = false;
+            Singleton<Pool.ObjectsPool>.Instance.Return(base.gameObject);
+        }
+    }
+
+    private void OnLevelCompled() {
+        if (isActive) {
+            isActive = false;
+            Singleton<Pool.ObjectsPool>.Instance.Return(base.gameObject);
+        }
+    }
+
+    public override void OnPutInPull() {
+        this.isActive = false;
+        isLocked = false;
+    }
+
+    /// <summary>
+    /// The coin stays Locked until the Enabled animation event fires, so a pick or loss that
+    /// happens during that time is stored in isAction.
+    /// </summary>
+    public override void OnRestoreFromPool() {
+        isActive = true;
+        isAction = States.NoneAction;
+        InitComponents();
+        base.gameObject.transform.localPosition = Vector3.zero;
+        base.gameObject.transform.localScale = Vector3.one;
+        isLocked = true;
+        animator.SetBool("Locked", true);
+        animator.SetTrigger("Enabled");
+    }
+    void InitComponents () {
+        animator = GetComponent<Animator>();
+    }
+
+    public void AnimationComplete_Event () {
+        Singleton<Pool.ObjectsPool>.Instance.Return(base.gameObject);
+    }
+
+    /// <summary>
+    /// Replays any pick or loss that came in while locked, once the enable animation finishes.
+    /// </summary>
+    public void Enabled_Event() {
+        animator.SetBool("Locked", false);
+        if (isAction == States.Picked) {
+            CoinPicked();
+        }
+        else if (isAction == States.Lost) {
+            CoinLost();
+        }
+    }
+
+    public void CoinLost() {
+        isAction = States.Lost;
+        animator.SetTrigger("Lost");
+    }
+
+    public void CoinPicked() {
+        isAction = States.Picked;
+        animator.SetTrigger("Picked");
+
+    }
+}
