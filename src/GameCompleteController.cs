@@ -7,13 +7,13 @@ public class GameCompleteController : MonoBehaviour {
 
     void Start() {
         doubleIcons.onClick.AddListener(() => {
-            // The callback adds the level currency again, which doubles the coins.
+            // The callback adds the level currency again, which doubles the coins; a level without coins gets one.
             Singleton<GameController>.Instance.OnRewardedVideoButtonClick(() => {
                     Debug.Log("GameCompleteController: video ad is started");
                     int addCoins = Singleton<GameLogic.ScoreAndCurrencyController>.Instance.GetLevelCurrency();
                     //add doubling bonus
                     int doubleCoins = addCoins == 0 ? 1 : addCoins;
-                    Singleton<GameLogic.ScoreAndCurrencyController>.Instance.AddCurrency(addCoins, false);
+                    Singleton<GameLogic.ScoreAndCurrencyController>.Instance.AddCurrency(doubleCoins, false);
 
                     string message = SmartLocalization.LanguageManager.Instance.GetTextValue("game.gamecomplete.doublecoins.messsage");
                     Common.ReplaceTag(ref message, "{coins}", doubleCoins.ToString());

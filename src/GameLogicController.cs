@@ -292,6 +292,7 @@ public class GameLogicController : Singleton<GameLogicController> {
     private void ManageScore (int newScore, string secondLine = "") {
 
         Singleton<ScoreAndCurrencyController>.Instance.AddScore (newScore);
+        uiElements.score.text = Singleton<ScoreAndCurrencyController>.Instance.GetLevelScore ().ToString ();
 
         string text = string.Format ("{0}\n{1}", newScore, secondLine);
         MovingScoreController.Spawn (text);
@@ -491,6 +492,7 @@ public class GameLogicController : Singleton<GameLogicController> {
 
         // Telling statistics controller that level started
         Singleton<ScoreAndCurrencyController>.Instance.LevelStarted (0);
+        uiElements.score.text = "0";
 
         blockControls = false;
 
@@ -527,6 +529,13 @@ public class GameLogicController : Singleton<GameLogicController> {
         }
 
         uiElements.challengeModeBlock.SetActive (Singleton<ChallengeController>.Instance.IsChallengeSelected ());
+        if (Singleton<ChallengeController>.Instance.IsChallengeSelected ()) {
+            ChallengeController.ChallengeDescription challenge = Singleton<ChallengeController>.Instance.GetCurrentSelectedChallenge ();
+            ChallengeController.UserDescription from = Singleton<ChallengeController>.Instance.GetUser (challenge.fromID);
+            uiElements.creditentials.text = string.Format ("{0} {1}", from.name, from.surname);
+            uiElements.avatar.sprite = from.avatar;
+            uiElements.target.text = challenge.challengeTarget.ToString ();
+        }
     }
 
     private string FormatBonusMultiplyer (int bonusMultiplyer) {

@@ -35,5 +35,14 @@ public class GameSetupController : Singleton<GameSetupController> {
 
         Common.ControlGameObjectsGroup (ref hideWhenChallengeSelected, !isChallengeSelected);
         Common.ControlGameObjectsGroup (ref showWhenChallengeSelected, isChallengeSelected);
+        if (isChallengeSelected) {
+            ChallengeController.ChallengeDescription challenge = Singleton<ChallengeController>.Instance.GetCurrentSelectedChallenge ();
+            ChallengeController.UserDescription from = Singleton<ChallengeController>.Instance.GetUser (challenge.fromID);
+            creditentials.text = string.Format ("{0} {1}", from.name, from.surname);
+            avatar.sprite = from.avatar;
+            target.text = challenge.challengeTarget.ToString ();
+            rewardMoney.text = challenge.rewardMoney.ToString ();
+            rewardExperience.text = challenge.rewardExp.ToString ();
+        }
     }
 }

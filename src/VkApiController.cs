@@ -13,6 +13,8 @@ using com.playGenesis.VkUnityPlugin.MiniJSON;
 public class VkApiController : Singleton<VkApiController> 
 {
 	public string privateKey;
+	[Tooltip("VK API address")]
+	public string apiUrl = "https://api.vk.com/method/";
 	[Tooltip("URL to this game on vk catalog")]
 	public string vkUrlToGame;
 
@@ -215,7 +217,7 @@ public class VkApiController : Singleton<VkApiController>
 			return;
 		}
 
-		string url = String.Format("https://api.vk.com/method/secure.addAppEvent?user_id={0}&activity_id=2&value={1}&client_secret={2}&access_token={3}",
+		string url = String.Format(apiUrl + "secure.addAppEvent?user_id={0}&activity_id=2&value={1}&client_secret={2}&access_token={3}",
 		                           VkApi.CurrentToken.user_id,
 		                           score.ToString(),
 		                           privateKey,
@@ -241,7 +243,7 @@ public class VkApiController : Singleton<VkApiController>
 		}
 
 		int activity_id = missionsIDs[missionID];
-		string url = String.Format("https://api.vk.com/method/secure.addAppEvent?user_id={0}&activity_id={1}&client_secret={2}&access_token={3}",
+		string url = String.Format(apiUrl + "secure.addAppEvent?user_id={0}&activity_id={1}&client_secret={2}&access_token={3}",
 		                           VkApi.CurrentToken.user_id, 
 		                           activity_id,
 		                           privateKey,
