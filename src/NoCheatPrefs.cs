@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public static class NoCheatPrefs {
     private const string CheckSuffix = ".check";
-    private const string Salt = "wordtap.nocheat.7f3a";
+    private const string Salt = "nocheat.7f3a";
 
     /// <summary>
     /// The stored value, or defaultValue when it is missing or its check value doesn't match.

@@ -8,7 +8,6 @@ namespace GameLogic {
 
         private int levelScore;
         private int levelCurrency;
-        private int levelCurrencySaved;
         private int scoreOnLevelStart;
         private int currencyOnLevelStart;
 
@@ -24,7 +23,6 @@ namespace GameLogic {
         public void LevelStarted (int levelScore) {
             this.levelScore = levelScore;
             levelCurrency = 0;
-            levelCurrencySaved = 0;
             scoreOnLevelStart = NoCheatPrefs.GetInt (ScoreKey, 0);
             currencyOnLevelStart = NoCheatPrefs.GetInt (CurrencyKey, 0);
         }
@@ -44,15 +42,15 @@ namespace GameLogic {
         }
 
         /// <summary>
-        /// Adds to the saved coins at once; with addToLevelCurrency they count as the level's coins too.
+        /// Adds to the saved coins at once, or with addToLevelCurrency to the level's coins.
         /// </summary>
         public void AddCurrency (int value, bool addToLevelCurrency) {
+            if (addToLevelCurrency) {
+                AddCurrentCurrency (value);
+                return;
+            }
             NoCheatPrefs.SetInt (CurrencyKey, NoCheatPrefs.GetInt (CurrencyKey, 0) + value);
             NoCheatPrefs.Save ();
-            if (addToLevelCurrency) {
-                levelCurrency += value;
-                levelCurrencySaved += value;
-            }
         }
 
         /// <summary>
@@ -60,8 +58,7 @@ namespace GameLogic {
         /// </summary>
         public void LevelEnded () {
             NoCheatPrefs.SetInt (ScoreKey, NoCheatPrefs.GetInt (ScoreKey, 0) + levelScore);
-            NoCheatPrefs.SetInt (CurrencyKey, NoCheatPrefs.GetInt (CurrencyKey, 0) + levelCurrency - levelCurrencySaved);
-            levelCurrencySaved = levelCurrency;
+            NoCheatPrefs.SetInt (CurrencyKey, NoCheatPrefs.GetInt (CurrencyKey, 0) + levelCurrency);
             NoCheatPrefs.Save ();
             if (onLevelEnd != null) {
                 onLevelEnd (scoreOnLevelStart, levelScore, currencyOnLevelStart, levelCurrency);
