@@ -279,8 +279,8 @@ public class GameScene {
         s.vk.userNameAndSurname = Label ("VkName", panel);
         s.vk.avatar = new Image[] { Obj ("VkAvatar", panel).AddComponent<Image> () };
         Btn ("VkLogout", panel, s.vk.LogOutButton);
-        Btn ("JoinVkGames", panel, s.vk.OnVkGamesJoin);
-        Btn ("JoinGameGroup", panel, s.vk.OnVkThisGameGroupJoin);
+        Btn ("JoinVkGames", root, s.vk.OnVkGamesJoin);
+        Btn ("JoinGameGroup", root, s.vk.OnVkThisGameGroupJoin);
 
         invite.inviteTextLocalizationID = "vk.invite.text";
         invite.confirmationCaptionLocalizationID = "vk.invite.confirm.caption";

@@ -112,6 +112,7 @@ namespace VkStandIn {
                 if (!serviceTokens.Contains (token))
                     return Error (5, "User authorization failed: invalid access_token");
                 AppEvents.Add ("user=" + uid + " activity=" + q["activity_id"] + (q["value"] != null ? " value=" + q["value"] : ""));
+                UnityEngine.Debug.Log ("VK server: app event " + AppEvents[^1]);
                 return Response (1);
             }
             if (!userTokens.Contains (token))
