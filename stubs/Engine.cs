@@ -85,6 +85,7 @@ public static class Engine {
         now = dt = frame = 0;
         loadLevel = false;
         Advertisement.videoReady = true;
+        Advertisement.shownAt.Clear ();
         Advertisement.Banner.isLoaded = false;
     }
 

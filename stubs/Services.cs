@@ -17,12 +17,18 @@ namespace UnityEngine.Advertisements {
 
     public static class Advertisement {
         public static bool videoReady = true;
+        internal static Dictionary<string, float> shownAt = new ();
 
-        public static bool IsReady (string placementId) => videoReady;
+        public static bool IsReady (string placementId) =>
+            videoReady && (!shownAt.TryGetValue (placementId, out float t) || Time.time - t >= 30f);
 
         public static void Show (string placementId, ShowOptions showOptions) {
-            if (videoReady) Debug.Log ("Ads: show " + placementId);
-            showOptions?.resultCallback?.Invoke (videoReady ? ShowResult.Finished : ShowResult.Failed);
+            bool ready = IsReady (placementId);
+            if (ready) {
+                Debug.Log ("Ads: show " + placementId);
+                shownAt[placementId] = Time.time;
+            }
+            showOptions?.resultCallback?.Invoke (ready ? ShowResult.Finished : ShowResult.Failed);
         }
 
         public static class Banner {

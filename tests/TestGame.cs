@@ -10,7 +10,7 @@ using Xunit;
 /// </summary>
 public static class TestGame {
     public static VkStandIn.VkServer Server;
-    public static readonly string PrefsPath = Path.Combine (Path.GetTempPath (), "game-tests.prefs.json");
+    public static readonly string PrefsPath = Path.Combine (Path.GetTempPath (), "game-tests." + System.Environment.ProcessId + ".prefs.json");
 
     public static GameScene New (bool keepPrefs = false) {
         if (!keepPrefs) {
