@@ -197,6 +197,11 @@ public class GameScene {
             s.game.StartLevel ();
             s.logic.StartNewLevel ();
         });
+        string[] bonusSwitches = { "BonusAnswerTime", "BonusStartTime", "BonusMultiplier" };
+        for (int i = 0; i < bonusSwitches.Length; i++) {
+            BonusesController.Bonus bonus = s.bonuses.bonuses[i];
+            Obj (bonusSwitches[i], playPanel).AddComponent<Toggle> ().onValueChanged.AddListener ((bool on) => bonus.activated = on);
+        }
         GameSetupController setup = playTab.gameObject.AddComponent<GameSetupController> ();
         setup.showGameSetupToggleButton = playTab;
         setup.hideWhenChallengeSelected = new GameObject[] { Label ("SetupNormal", playPanel, "Normal game").gameObject };

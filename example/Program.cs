@@ -151,6 +151,10 @@ public static class Program {
             if (image != null && image.fillAmount < 1f) {
                 parts.Add (string.Format (CultureInfo.InvariantCulture, "fill {0:0.00}", image.fillAmount));
             }
+            Animator animator = o.GetComponent<Animator> ();
+            if (animator != null && !string.IsNullOrEmpty (animator.lastTrigger)) {
+                parts.Add ("(" + animator.lastTrigger + ")");
+            }
             Button button = o.GetComponent<Button> ();
             if (button != null) {
                 parts.Add (button.interactable ? "<button>" : "<button, off>");
