@@ -5,16 +5,11 @@ using UnityEngine;
 /// </summary>
 public static class Common {
     /// <summary>
-    /// Sets every object of the group active or inactive; empty slots are skipped.
+    /// Sets every object of the group active or inactive.
     /// </summary>
     public static void ControlGameObjectsGroup (ref GameObject[] group, bool active) {
-        if (group == null) {
-            return;
-        }
         for (int i = 0; i < group.Length; i++) {
-            if (group[i] != null) {
-                group[i].SetActive (active);
-            }
+            group[i].SetActive (active);
         }
     }
 
@@ -22,9 +17,6 @@ public static class Common {
     /// Replaces every occurrence of tag in text with value.
     /// </summary>
     public static void ReplaceTag (ref string text, string tag, string value) {
-        if (string.IsNullOrEmpty (text) || string.IsNullOrEmpty (tag)) {
-            return;
-        }
-        text = text.Replace (tag, value ?? string.Empty);
+        text = text.Replace (tag, value);
     }
 }

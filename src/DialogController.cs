@@ -16,39 +16,23 @@ public class DialogController<T> : Singleton<T> where T : MonoBehaviour {
     private OnDialogResult onYes;
     private OnDialogResult onNo;
     private object[] param;
-    private bool listenersAdded;
 
     #region Coregraphy
     void Start () {
-        AddListeners ();
+        yesButton.onClick.AddListener (() => { Close (onYes); });
+        if (noButton != null) {
+            noButton.onClick.AddListener (() => { Close (onNo); });
+        }
     }
     #endregion
 
     protected void Open (string message, string caption, OnDialogResult onYes, object[] param, OnDialogResult onNo) {
-        AddListeners ();
         this.onYes = onYes;
         this.onNo = onNo;
         this.param = param;
-        if (this.caption != null) {
-            this.caption.text = caption ?? string.Empty;
-        }
-        if (this.message != null) {
-            this.message.text = message ?? string.Empty;
-        }
+        this.caption.text = caption;
+        this.message.text = message;
         panel.SetActive (true);
-    }
-
-    private void AddListeners () {
-        if (listenersAdded) {
-            return;
-        }
-        listenersAdded = true;
-        if (yesButton != null) {
-            yesButton.onClick.AddListener (() => { Close (onYes); });
-        }
-        if (noButton != null) {
-            noButton.onClick.AddListener (() => { Close (onNo); });
-        }
     }
 
     private void Close (OnDialogResult callback) {

@@ -20,12 +20,9 @@ namespace Pool {
         private Dictionary<PoolType, List<GameObject>> items;
 
         /// <summary>
-        /// Creates count inactive copies of each prefab under its parent; only the first call does.
+        /// Creates count inactive copies of each prefab under its parent.
         /// </summary>
         public void InitPool () {
-            if (items != null) {
-                return;
-            }
             items = new Dictionary<PoolType, List<GameObject>> ();
             for (int i = 0; i < pools.Length; i++) {
                 items[pools[i].type] = new List<GameObject> ();
@@ -39,16 +36,9 @@ namespace Pool {
         /// An active object of the type, taken from the pool or created when all are out.
         /// </summary>
         public GameObject Give (PoolType type) {
-            InitPool ();
-            PoolSettings settings = Array.Find (pools, p => p.type == type);
-            if (settings == null) {
-                Debug.LogError (string.Format ("ObjectsPool: no pool for {0}", type));
-                return null;
-            }
-            items[type].RemoveAll (o => o == null);
             GameObject go = items[type].Find (o => !o.activeSelf);
             if (go == null) {
-                go = Create (settings);
+                go = Create (Array.Find (pools, p => p.type == type));
             }
             go.SetActive (true);
             ObjectPoolType pooled = go.GetComponent<ObjectPoolType> ();
@@ -62,7 +52,7 @@ namespace Pool {
         /// Puts an active object back: it is told so and deactivated. An inactive one is left as it is.
         /// </summary>
         public void Return (GameObject go) {
-            if (go == null || !go.activeSelf) {
+            if (!go.activeSelf) {
                 return;
             }
             ObjectPoolType pooled = go.GetComponent<ObjectPoolType> ();

@@ -2,7 +2,6 @@
 // Resources (PNG files under Engine.ResourcesPath), WWW (HTTP and file URLs), yield instructions, Debug, Application.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -33,34 +32,25 @@ public static class Input {
     public static bool GetKeyDown (string name) => Engine.keys.Contains (name.ToLowerInvariant ());
 }
 
-// Each value is kept as "i:", "f:" or "s:" and its text, so a key holds one type, as in Unity.
 public static class PlayerPrefs {
     static string path = Path.Combine (AppContext.BaseDirectory, "playerprefs.json");
-    static Dictionary<string, string> store;
+    static Dictionary<string, int> store;
 
     public static string FilePath { get => path; set { path = value; store = null; } }
 
-    static Dictionary<string, string> S {
+    static Dictionary<string, int> S {
         get {
             if (store == null) {
-                try { store = JsonSerializer.Deserialize<Dictionary<string, string>> (File.ReadAllText (path)); } catch (Exception e) when (e is IOException || e is JsonException) { }
+                try { store = JsonSerializer.Deserialize<Dictionary<string, int>> (File.ReadAllText (path)); } catch (Exception e) when (e is IOException || e is JsonException) { }
                 store ??= new ();
             }
             return store;
         }
     }
-    static void Set (string key, string value) { S[key] = value; Save (); }
-    static string Get (string key, char type) => S.TryGetValue (key, out string v) && v.Length > 1 && v[0] == type ? v.Substring (2) : null;
-    static readonly CultureInfo inv = CultureInfo.InvariantCulture;
 
-    public static void SetInt (string key, int value) => Set (key, "i:" + value.ToString (inv));
-    public static void SetFloat (string key, float value) => Set (key, "f:" + value.ToString ("R", inv));
-    public static void SetString (string key, string value) => Set (key, "s:" + value);
-    public static int GetInt (string key, int defaultValue = 0) => Get (key, 'i') is string v && int.TryParse (v, NumberStyles.Integer, inv, out int r) ? r : defaultValue;
-    public static float GetFloat (string key, float defaultValue = 0f) => Get (key, 'f') is string v && float.TryParse (v, NumberStyles.Float, inv, out float r) ? r : defaultValue;
-    public static string GetString (string key, string defaultValue = "") => Get (key, 's') ?? defaultValue;
+    public static void SetInt (string key, int value) { S[key] = value; Save (); }
+    public static int GetInt (string key, int defaultValue = 0) => S.TryGetValue (key, out int v) ? v : defaultValue;
     public static bool HasKey (string key) => S.ContainsKey (key);
-    public static void DeleteKey (string key) { if (S.Remove (key)) Save (); }
     public static void DeleteAll () { store = new (); Save (); }
     public static void Save () {
         Directory.CreateDirectory (Path.GetDirectoryName (Path.GetFullPath (path)));
@@ -135,7 +125,6 @@ public class WaitUntil {
 public static class Debug {
     static string Text (object message) => message?.ToString () ?? "Null";
     public static void Log (object message) => Engine.Write (Text (message));
-    public static void LogWarning (object message) => Engine.Write ("Warning: " + Text (message));
     public static void LogError (object message) => Engine.Write ("Error: " + Text (message));
 }
 

@@ -9,8 +9,6 @@ namespace UnityEngine.Events {
     public abstract class Listeners<A> where A : Delegate {
         protected readonly List<A> calls = new ();
         public void AddListener (A call) => calls.Add (call);
-        public void RemoveListener (A call) => calls.Remove (call);
-        public void RemoveAllListeners () => calls.Clear ();
     }
 
     public class UnityEvent : Listeners<UnityAction> {

@@ -128,7 +128,6 @@ public class MonoBehaviour : Behaviour {
             live = false;
             Call ("OnDisable");
         }
-        if (awake) Call ("OnDestroy");
         StopAllCoroutines ();
         Engine.behaviours.Remove (this);
     }
@@ -164,9 +163,7 @@ public class Transform : Component, IEnumerable {
 
     public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
     public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
-    public Transform parent { get => p; set => SetParent (value); }
     public int childCount => children.Count;
-    public Transform GetChild (int index) => children[index];
     public IEnumerator GetEnumerator () => children.ToList ().GetEnumerator ();
 
     public void SetParent (Transform parent) => SetParent (parent, true);
@@ -192,7 +189,6 @@ public class Animator : Behaviour {
         foreach (Event e in events) if (e.trigger == name) Engine.Schedule (this, e);
     }
     public void SetBool (string name, bool value) => bools[name] = value;
-    public bool GetBool (string name) => bools.TryGetValue (name, out bool v) && v;
     public void AddEvent (string trigger, float length, string method) => events.Add (new Event { trigger = trigger, length = length, method = method });
     public void AddEvent (string trigger, float length, Action call) => events.Add (new Event { trigger = trigger, length = length, call = call });
     internal override void Cloned (Component source) => events = new (((Animator) source).events);

@@ -158,7 +158,7 @@ public class ProgressTests {
         Level (2, 1f);
         int coins = Saved ("currency");
         string json = File.ReadAllText (TestGame.PrefsPath).Replace ("game.score.check", "x");
-        File.WriteAllText (TestGame.PrefsPath, Regex.Replace (json, "(game.experience\": \"i:)\\d+", "${1}500"));
+        File.WriteAllText (TestGame.PrefsPath, Regex.Replace (json, "(game.experience\": )\\d+", "${1}500"));
         PlayerPrefs.FilePath = TestGame.PrefsPath;
         Assert.Equal (0, Saved ("experience"));
         Assert.Equal (0, Saved ("score"));
