@@ -82,8 +82,7 @@ public class ChallengeItemController : MonoBehaviour {
         rewardMoney.text = String.Format("{0}#",cd.rewardMoney.ToString());
         rewardExperience.text = String.Format("{0}*", cd.rewardExp.ToString());
         message.text = cd.messageText;
-        // Shows the localization ID itself, without looking up its text.
-        missionDescription.text = cd.description.descriptionLocalizationID;
+        missionDescription.text = SmartLocalization.LanguageManager.Instance.GetTextValue(cd.description.descriptionLocalizationID);
         missionTarget.text = String.Format("{0}", cd.challengeTarget.ToString());
         return true;
     }

@@ -56,6 +56,7 @@ public class ChallengeTests {
         Assert.Equal ("bot_" + bot.name.ToLower (), Sprite ("Avatar"));
         Assert.Equal (c.rewardMoney + "#", TestGame.Text ("RewardMoney"));
         Assert.Equal (c.rewardExp + "*", TestGame.Text ("RewardExperience"));
+        Assert.Equal ("Score more than the target", TestGame.Text ("Mission"));
         Assert.Equal (c.challengeTarget.ToString (), TestGame.Text ("Target"));
         Assert.Equal (c.messageText, TestGame.Text ("Message"));
         Assert.NotEmpty (c.messageText);
