@@ -21,6 +21,7 @@ public class AvatarDownloadQuery
 
     private int counter;
     private Status status = Status.NotStarted;
+    private IEnumerator routine;
 
     public void ClearQuery()
     {
@@ -40,14 +41,18 @@ public class AvatarDownloadQuery
 
         status = Status.InProgress;
         counter = 0;
-        mb.StartCoroutine( Update() );
+        if (routine != null)
+            mb.StopCoroutine( routine );
+        routine = Update();
+        mb.StartCoroutine( routine );
     }
 
     public void Stop(MonoBehaviour mb)
     {
         status = Status.Canceled;
         counter = 0;
-        mb.StopCoroutine( Update() );
+        if (routine != null)
+            mb.StopCoroutine( routine );
     }
 
     public IEnumerator Update() 
@@ -64,7 +69,7 @@ public class AvatarDownloadQuery
                 WWW www = new WWW(query[counter].url);
                 yield return www;
 
-                if (status == Status.Canceled)
+                if (status != Status.InProgress)
                 {
                     yield break;
                 }

@@ -61,13 +61,15 @@ public class MailController : Singleton<MailController> {
         ChallengeItemController controller = obj.GetComponent<ChallengeItemController> ();
         if (controller == null) {
             Debug.Log ("MailController: can't get 'ChallengeItemController'");
+            Destroy (obj);
             return;
         }
 
-        // When the prefab lacks the controller or fails Init, the new instance is left unparented
-        // and not tracked, and the count does not change.
+        // When the prefab lacks the controller or fails Init, the new instance is destroyed
+        // and the count does not change.
         if (!controller.Init (cd)) {
             Debug.Log ("MailController:can't init 'ChallengeItemController'");
+            Destroy (obj);
             return;
         }
 

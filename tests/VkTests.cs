@@ -35,6 +35,14 @@ public class VkTests {
         Assert.True (TestGame.Shown ("VkLogin"));
         Assert.False (TestGame.Shown ("VkPanel"));
         Assert.False (VkApi.VkApiInstance.IsUserLoggedIn);
+
+        // Logging out and in while an avatar is still downloading starts the downloads over, one at a time.
+        Engine.Find ("VkLogin").GetComponent<Button> ().onClick.Invoke ();
+        Engine.Find ("VkLogout").GetComponent<Button> ().onClick.Invoke ();
+        Engine.Find ("VkLogin").GetComponent<Button> ().onClick.Invoke ();
+        Engine.Run (1);
+        Assert.All (Friends ().Select (f => f.GetComponent<VkInviteFriendsItemController> ()),
+            f => Assert.Equal (f.user_id.ToString (), f.avatar.sprite.texture.name));
         NoErrors ();
     }
 
@@ -119,6 +127,14 @@ public class VkTests {
         TestGame.Run ("click LoadNext(Clone)");
         Assert.Contains ("VK error 5: User authorization failed: invalid access_token", Engine.Log);
         Assert.Equal (10, Friends ().Count);
+
+        // A rebuild that fails while an avatar is still downloading leaves the emptied list alone.
+        TestGame.Run ("click VkLogout");
+        Engine.Find ("VkLogin").GetComponent<Button> ().onClick.Invoke ();
+        VkApi.CurrentToken.access_token = "expired";
+        scene.vk.GetComponent<VkInviteFriendsContoller> ().StartBuildFriendsList ();
+        Engine.Run (1);
+        Assert.Empty (Friends ());
         NoErrors ();
     }
 
