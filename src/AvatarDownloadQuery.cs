@@ -66,7 +66,7 @@ public class AvatarDownloadQuery
         {
             while (counter < query.Count)
             {
-                WWW www = new WWW(query[counter].url);
+                using WWW www = new WWW(query[counter].url);
                 yield return www;
 
                 if (status != Status.InProgress)

@@ -145,7 +145,7 @@ public class VkApiController : Singleton<VkApiController>
 
 	private IEnumerator DownloadAvatar(string url)
 	{
-		WWW www = new WWW(url);
+		using WWW www = new WWW(url);
 		yield return www;
 
 		Sprite spr = Sprite.Create(www.texture, new Rect (0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100);

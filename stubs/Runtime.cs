@@ -74,7 +74,7 @@ public static class Resources {
     }
 }
 
-public class WWW {
+public class WWW : IDisposable {
     static readonly HttpClient http = new () { Timeout = TimeSpan.FromSeconds (10) };
     readonly byte[] data = new byte[0];
     readonly string url;
@@ -110,6 +110,9 @@ public class WWW {
             error = e.Message;
         }
     }
+
+    // The downloaded bytes are managed memory: nothing native to release here.
+    public void Dispose () { }
 }
 
 public class WaitForSeconds {
