@@ -111,7 +111,7 @@ public class GameLogicController : Singleton<GameLogicController> {
         // is started a single time, not every frame.
         if (logicState == GameController.LogicStates.GameOver) {
             logicState = GameController.LogicStates.None;
-            StartCoroutine (ResetLevelAfter5Sec ());
+            StartCoroutine (ResetLevelAfterDelay ());
         } else if (logicState == GameController.LogicStates.InGame) {
             // fadeTime is normally negative here, since ManageTime adds its argument and ends the
             // game when currentTime goes below zero.
@@ -138,8 +138,7 @@ public class GameLogicController : Singleton<GameLogicController> {
     /// Resets the level after delay.
     /// </summary>
     /// <returns>Delay.</returns>
-    private IEnumerator ResetLevelAfter5Sec () {
-        // Despite the name, the wait is one second before the game-over UI appears.
+    private IEnumerator ResetLevelAfterDelay () {
         yield return new WaitForSeconds (1);
         Common.ControlGameObjectsGroup (ref uiElements.showWhenGameOver, true);
 
