@@ -183,12 +183,12 @@ public class GameLogicController : Singleton<GameLogicController> {
             return;
         }
 
-        Buttons prevButton = Buttons.BUTTON_Left;
+        Buttons pressedButton = Buttons.BUTTON_Left;
 
         if (gameMode == GameMode.MODE_Normal || gameMode == GameMode.MODE_NormalWithCoin) {
-            ButtonPressedInNormalMode (prevButton);
+            ButtonPressedInNormalMode (pressedButton);
         } else if (gameMode == GameMode.MODE_Bomb) {
-            ButtonPressedInBombMode (prevButton);
+            ButtonPressedInBombMode (pressedButton);
         }
     }
     /// <summary>
@@ -199,11 +199,11 @@ public class GameLogicController : Singleton<GameLogicController> {
         if (logicState != GameController.LogicStates.InGame) {
             return;
         }
-        Buttons prevButton = Buttons.BUTTON_Right;
+        Buttons pressedButton = Buttons.BUTTON_Right;
         if (gameMode == GameMode.MODE_Normal || gameMode == GameMode.MODE_NormalWithCoin) {
-            ButtonPressedInNormalMode (prevButton);
+            ButtonPressedInNormalMode (pressedButton);
         } else if (gameMode == GameMode.MODE_Bomb) {
-            ButtonPressedInBombMode (prevButton);
+            ButtonPressedInBombMode (pressedButton);
         }
     }
 
