@@ -416,7 +416,7 @@ public class GameLogicController : Singleton<GameLogicController> {
             totalRowCount = bonusZone.rowCount - bonusZoneSettings.bonusZones[bonusZoneID - 1].rowCount;
         }
 
-        float fillLerp = Mathf.Lerp (bonusZone.fillAmountMin, bonusZone.fillAmountMax, (float) currCount / (float) totalRowCount);
+        float fillLerp = Mathf.Lerp (bonusZone.fillAmountMin, bonusZone.fillAmountMax, (float) currCount / totalRowCount);
         uiElements.leftBonusMultiplyer.fillAmount = fillLerp;
         uiElements.rightBonusMultiplyer.fillAmount = fillLerp;
     }
