@@ -30,19 +30,19 @@ public class CoinController : ObjectPoolType {
     private void OnLevelStarted() {
         if (isActive) {
             isActive = false;
-            Singleton<Pool.ObjectsPool>.Instance.Return(base.gameObject);
+            Singleton<Pool.ObjectsPool>.Instance.Return(gameObject);
         }
     }
 
     private void OnLevelCompled() {
         if (isActive) {
             isActive = false;
-            Singleton<Pool.ObjectsPool>.Instance.Return(base.gameObject);
+            Singleton<Pool.ObjectsPool>.Instance.Return(gameObject);
         }
     }
 
     public override void OnPutInPull() {
-        this.isActive = false;
+        isActive = false;
         isLocked = false;
     }
 
@@ -54,8 +54,8 @@ public class CoinController : ObjectPoolType {
         isActive = true;
         isAction = States.NoneAction;
         InitComponents();
-        base.gameObject.transform.localPosition = Vector3.zero;
-        base.gameObject.transform.localScale = Vector3.one;
+        gameObject.transform.localPosition = Vector3.zero;
+        gameObject.transform.localScale = Vector3.one;
         isLocked = true;
         animator.SetBool("Locked", true);
         animator.SetTrigger("Enabled");
@@ -65,7 +65,7 @@ public class CoinController : ObjectPoolType {
     }
 
     public void AnimationComplete_Event () {
-        Singleton<Pool.ObjectsPool>.Instance.Return(base.gameObject);
+        Singleton<Pool.ObjectsPool>.Instance.Return(gameObject);
     }
 
     /// <summary>
