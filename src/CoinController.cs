@@ -9,7 +9,7 @@ public class CoinController : ObjectPoolType {
     bool isActive = false;
     bool isLocked = false;
     enum States { NoneAction, Picked, Lost }
-    States isAction = States.NoneAction;
+    States action = States.NoneAction;
     public int id;
     static int idCount = 0;
 
@@ -48,11 +48,11 @@ public class CoinController : ObjectPoolType {
 
     /// <summary>
     /// The coin stays Locked until the Enabled animation event fires, so a pick or loss that
-    /// happens during that time is stored in isAction.
+    /// happens during that time is stored in action.
     /// </summary>
     public override void OnRestoreFromPool() {
         isActive = true;
-        isAction = States.NoneAction;
+        action = States.NoneAction;
         InitComponents();
         gameObject.transform.localPosition = Vector3.zero;
         gameObject.transform.localScale = Vector3.one;
@@ -73,21 +73,21 @@ public class CoinController : ObjectPoolType {
     /// </summary>
     public void Enabled_Event() {
         animator.SetBool("Locked", false);
-        if (isAction == States.Picked) {
+        if (action == States.Picked) {
             CoinPicked();
         }
-        else if (isAction == States.Lost) {
+        else if (action == States.Lost) {
             CoinLost();
         }
     }
 
     public void CoinLost() {
-        isAction = States.Lost;
+        action = States.Lost;
         animator.SetTrigger("Lost");
     }
 
     public void CoinPicked() {
-        isAction = States.Picked;
+        action = States.Picked;
         animator.SetTrigger("Picked");
 
     }
